@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 namespace FGDConverter
 {
     /// <summary>
@@ -25,7 +25,7 @@ namespace FGDConverter
         {
             if (isCreateUnZipDir)
             {
-                extractDir += @"\";
+                extractDir += Path.DirectorySeparatorChar;
                 extractDir += Path.GetFileNameWithoutExtension(zipPath);
                 if (!Directory.Exists(extractDir))
                     Directory.CreateDirectory(extractDir);
@@ -120,7 +120,7 @@ namespace FGDConverter
             {
                 foreach (String fileName in fileNames)
                 {
-                    String tmpFileName = fileName.Replace(targetDir + @"\", "");
+                    String tmpFileName = fileName.Replace(targetDir + Path.DirectorySeparatorChar, "");
                     ZipEntry zipEntry = new ZipEntry(tmpFileName);
 
                     byte[] data;
