@@ -5,6 +5,11 @@ namespace SHPCommons
 {
 	public class ShpUtil
 	{
+        static ShpUtil()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         public static void CreatePrjFile(string filePath, string crsStr)
         {
             CreatePrjFile(filePath, crsStr, Encoding.GetEncoding(932));
