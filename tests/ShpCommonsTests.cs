@@ -94,9 +94,10 @@ namespace Tests
 			Assert.Equal(new[] { 'N', 255, 127 }, Field(dbf, 2));
 			Assert.Equal(new[] { 'L', 5, 0 }, Field(dbf, 3));
 			Assert.Equal(new[] { 'D', 8, 0 }, Field(dbf, 4));
+			int records = BitConverter.ToUInt16(dbf, 8);
 			int recordLength = BitConverter.ToUInt16(dbf, 10);
-			string first = Encoding.ASCII.GetString(dbf, BitConverter.ToUInt16(dbf, 8), recordLength);
-			string second = Encoding.ASCII.GetString(dbf, BitConverter.ToUInt16(dbf, 8) + recordLength, recordLength);
+			string first = Encoding.ASCII.GetString(dbf, records, recordLength);
+			string second = Encoding.ASCII.GetString(dbf, records + recordLength, recordLength);
 			Assert.Equal("abc", first.Substring(1, 255).Trim());
 			Assert.Equal("        42", first.Substring(256, 10));
 			Assert.Equal(1.5, double.Parse(first.Substring(266, 255)));
