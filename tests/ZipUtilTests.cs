@@ -27,7 +27,7 @@ namespace Tests
         public void ZipToFileAndUnZipIntoFolderNamedAfterTheZip()
         {
             string zipPath = Path.Combine(dir, "data.zip");
-            ZipUtil.Zip(MakeSource(), zipPath);
+            ZipUtil.Zip(MakeSource() + Path.DirectorySeparatorChar, zipPath);
 
             using (ZipFile zip = new ZipFile(zipPath))
             {
@@ -42,9 +42,10 @@ namespace Tests
         [Fact]
         public void ZipToMemoryStreamAndUnZipFromStream()
         {
-            byte[] bytes = ZipUtil.Zip(MakeSource()).ToArray();
+            MemoryStream zipped = ZipUtil.Zip(MakeSource());
+            zipped.Position = 0;
 
-            ZipUtil.UnZip(new MemoryStream(bytes), Path.Combine(dir, "out"));
+            ZipUtil.UnZip(zipped, Path.Combine(dir, "out"));
 
             AssertSameFiles(Path.Combine(dir, "out"));
         }

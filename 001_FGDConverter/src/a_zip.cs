@@ -89,7 +89,7 @@ namespace FGDConverter
             {
                 os = new MemoryStream();
                 ZipUtil.Zip(targetDir, ref os);
-                return (MemoryStream)os;
+                return new MemoryStream(((MemoryStream)os).ToArray());
             }
             finally
             {
@@ -120,7 +120,7 @@ namespace FGDConverter
             {
                 foreach (String fileName in fileNames)
                 {
-                    String tmpFileName = fileName.Replace(targetDir + Path.DirectorySeparatorChar, "");
+                    String tmpFileName = Path.GetRelativePath(targetDir, fileName);
                     ZipEntry zipEntry = new ZipEntry(tmpFileName);
 
                     byte[] data;
