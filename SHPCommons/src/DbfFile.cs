@@ -33,7 +33,7 @@ namespace SHPCommons
 
 		public static DbfFile Open(string fileNm, string openMode)
 		{
-			return new DbfFile((IntPtr)ShapeLib.DBFOpen(fileNm, openMode));
+			return new DbfFile(ShapeLib.DBFOpen(fileNm, openMode));
 		}
 
 		public void Close()
@@ -47,7 +47,7 @@ namespace SHPCommons
 
 		public static DbfFile Create(string fileNm)
 		{
-			return new DbfFile((IntPtr)ShapeLib.DBFCreate(fileNm));
+			return new DbfFile(ShapeLib.DBFCreate(fileNm));
 		}
 
 		public int AddField(string fieldKey, string fieldNm, int type, int length, int precision)

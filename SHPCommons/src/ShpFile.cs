@@ -26,7 +26,7 @@ namespace SHPCommons
 
 		public static ShpFile Open(string fileNm, string openMode)
 		{
-			return new ShpFile((IntPtr)ShapeLib.SHPOpen(fileNm, openMode));
+			return new ShpFile(ShapeLib.SHPOpen(fileNm, openMode));
 		}
 
 		public void Close()
@@ -40,7 +40,7 @@ namespace SHPCommons
 
 		public static ShpFile Create(string fileNm, int type)
 		{
-			return new ShpFile((IntPtr)ShapeLib.SHPCreate(fileNm, (ShapeLib.ShapeType)type));
+			return new ShpFile(ShapeLib.SHPCreate(fileNm, (ShapeLib.ShapeType)type));
 		}
 
 		public int AddObject(int type, List<double[]> geom)
