@@ -34,12 +34,10 @@ namespace FGDConverter
         }
         public static List<String> UnZip(String zipPath, String extractDir)
         {
-            List<String> ls;
             using (FileStream reader = new FileStream(zipPath, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                ls = ZipUtil.UnZip(reader, extractDir);
+                return ZipUtil.UnZip(reader, extractDir);
             }
-            return ls;
         }
         public static List<String> UnZip(Stream zipFileStream, String extractDir)
         {
@@ -67,13 +65,13 @@ namespace FGDConverter
 
                         using (FileStream fw = new FileStream(targetPath, FileMode.Create, FileAccess.Write, FileShare.Write))
                         {
-                            byte[] read = new byte[2048];
-                            int blocksize = zipInStream.Read(read, 0, read.Length);
+                            byte[] buffer = new byte[2048];
+                            int blocksize = zipInStream.Read(buffer, 0, buffer.Length);
 
                             while (blocksize > 0)
                             {
-                                fw.Write(read, 0, blocksize);
-                                blocksize = zipInStream.Read(read, 0, read.Length);
+                                fw.Write(buffer, 0, blocksize);
+                                blocksize = zipInStream.Read(buffer, 0, buffer.Length);
                             }
                         }
                         dsPaths.Add(targetPath);
@@ -120,8 +118,8 @@ namespace FGDConverter
             {
                 foreach (String fileName in fileNames)
                 {
-                    String tmpFileName = Path.GetRelativePath(targetDir, fileName);
-                    ZipEntry zipEntry = new ZipEntry(tmpFileName);
+                    String entryName = Path.GetRelativePath(targetDir, fileName);
+                    ZipEntry zipEntry = new ZipEntry(entryName);
 
                     byte[] data;
                     using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
