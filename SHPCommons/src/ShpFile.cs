@@ -63,9 +63,9 @@ namespace SHPCommons
 			{
 				return 0;
 			}
-			IntPtr intptr = ShapeLib.SHPCreateSimpleObject((ShapeLib.ShapeType)type, geom[0].Length, geom[0], geom[1], geom[2]);
-			int result = ShapeLib.SHPWriteObject(_hShp, index, intptr);
-			ShapeLib.SHPDestroyObject(intptr);
+			IntPtr shpObject = ShapeLib.SHPCreateSimpleObject((ShapeLib.ShapeType)type, geom[0].Length, geom[0], geom[1], geom[2]);
+			int result = ShapeLib.SHPWriteObject(_hShp, index, shpObject);
+			ShapeLib.SHPDestroyObject(shpObject);
 			return result;
 		}
 
@@ -93,17 +93,17 @@ namespace SHPCommons
 			{
 				pts[i] = (ShapeLib.PartType)partType[i];
 			}
-			IntPtr intptr = ShapeLib.SHPCreateObject((ShapeLib.ShapeType)type, index, partStart.Length, partStart, pts, geom[0].Length, geom[0], geom[1], geom[2], geom[3]);
-			int result = ShapeLib.SHPWriteObject(_hShp, index, intptr);
-			ShapeLib.SHPDestroyObject(intptr);
+			IntPtr shpObject = ShapeLib.SHPCreateObject((ShapeLib.ShapeType)type, index, partStart.Length, partStart, pts, geom[0].Length, geom[0], geom[1], geom[2], geom[3]);
+			int result = ShapeLib.SHPWriteObject(_hShp, index, shpObject);
+			ShapeLib.SHPDestroyObject(shpObject);
 			return result;
 		}
 
 		public int InsertNullObject(int index)
 		{
-			IntPtr intptr = ShapeLib.SHPCreateSimpleObject(ShapeLib.ShapeType.NullShape, 0, new double[0], new double[0], new double[0]);
-			int result = ShapeLib.SHPWriteObject(_hShp, index, intptr);
-			ShapeLib.SHPDestroyObject(intptr);
+			IntPtr shpObject = ShapeLib.SHPCreateSimpleObject(ShapeLib.ShapeType.NullShape, 0, new double[0], new double[0], new double[0]);
+			int result = ShapeLib.SHPWriteObject(_hShp, index, shpObject);
+			ShapeLib.SHPDestroyObject(shpObject);
 			return result;
 		}
 		public void Dispose()
