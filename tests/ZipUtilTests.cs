@@ -43,7 +43,6 @@ namespace Tests
         public void ZipToMemoryStreamAndUnZipFromStream()
         {
             MemoryStream zipped = ZipUtil.Zip(MakeSource());
-            zipped.Position = 0;
 
             ZipUtil.UnZip(zipped, Path.Combine(dir, "out"));
 
